@@ -69,6 +69,12 @@ namespace DLPSTM
 		// -------------------------------------------------
 		private void MainPopup_Load(object sender, EventArgs e)
 		{
+			// Mono raises Load again whenever it recreates the window handle (a ShowInTaskbar
+			// change); the form is set up once.
+			if (LogCtl != null)
+			{
+				return;
+			}
 			DipTitleUI = appSettings.Title;
 			MainPopupUI = appSettings.MainPopupUI;
 			PopupStatusInfo = appSettings.PopupStatusInfo;

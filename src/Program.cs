@@ -59,7 +59,7 @@ namespace DLPSTM
             String[] Title = app_settings.Title;
             String[] InstallFile = app_settings.InstallFile;
             String[] AppDataFile = app_settings.AppDataFile;
-            bool ActLog = app_settings.Log;
+            bool ActLog = app_settings.Log[0] == "true";
             LogControl logCtl = new LogControl();
             ControlWinDrv cwd = new ControlWinDrv();
 
