@@ -29,6 +29,7 @@ namespace WinHost
             public long completed_time, creation_time, processing_time;
         }
 
+        [DllImport(Lib)] private static extern void cupsSetServer(IntPtr server);
         [DllImport(Lib)] private static extern IntPtr cupsServer();
         [DllImport(Lib)] private static extern int ippPort();
         [DllImport(Lib)] private static extern IntPtr httpConnect2(IntPtr host, int port, IntPtr addrlist, int family, int encryption, int blocking, int msec, IntPtr cancel);
@@ -43,6 +44,7 @@ namespace WinHost
         /// <summary>True while the scheduler accepts a connection.</summary>
         public static bool Answers()
         {
+            cupsSetServer(IntPtr.Zero); // CUPS_SERVER as it is now, not as this thread first saw it
             IntPtr http = httpConnect2(cupsServer(), ippPort(), IntPtr.Zero, 0, 0, 1, 2000, IntPtr.Zero);
             if (http == IntPtr.Zero)
             {
@@ -57,6 +59,7 @@ namespace WinHost
         {
             var list = new List<KeyValuePair<string, string>>();
             IntPtr dests;
+            cupsSetServer(IntPtr.Zero);
             int n = cupsGetDests(out dests);
             for (int i = 0; i < n; i++)
             {
@@ -73,6 +76,7 @@ namespace WinHost
         {
             var list = new List<KeyValuePair<int, int>>();
             IntPtr jobs;
+            cupsSetServer(IntPtr.Zero);
             int n = cupsGetJobs(out jobs, queue, 0, all ? -1 : 0);
             for (int i = 0; i < n; i++)
             {

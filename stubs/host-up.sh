@@ -15,10 +15,12 @@ fi
 lpstat -p DLP1 >/dev/null 2>&1 ||
     lpadmin -p DLP1 -E -v socket://127.0.0.1:9101 -P "$here/dotmatrix.ppd" 2>/dev/null
 
-if ! snmpget -v1 -c public -r 0 -t 1 127.0.0.1 1.3.6.1.2.1.1.2.0 >/dev/null 2>&1; then
+# the agent answers the stand-in's own OIDs; another snmpd (Debian's, as installed) gives way
+if ! snmpget -v1 -c public -r 0 -t 1 127.0.0.1 1.3.6.1.4.1.32473.1.2.0 >/dev/null 2>&1; then
+    pkill -x snmpd && sleep 1 || true
     snmpd -C -c "$here/snmpd.conf" -Lf /tmp/dlpstm-snmpd.log -p /tmp/dlpstm-snmpd.pid
     for i in $(seq 50); do
-        snmpget -v1 -c public -r 0 -t 1 127.0.0.1 1.3.6.1.2.1.1.2.0 >/dev/null 2>&1 && break; sleep 0.2
+        snmpget -v1 -c public -r 0 -t 1 127.0.0.1 1.3.6.1.4.1.32473.1.2.0 >/dev/null 2>&1 && break; sleep 0.2
     done
 fi
 

@@ -41,6 +41,7 @@ static int get_queues(queue_t **out, ipp_t **resp)
     queue_t *q = NULL, cur = { 0 };
 
     ippAddStrings(req, IPP_TAG_OPERATION, IPP_TAG_KEYWORD, "requested-attributes", 5, NULL, want);
+    cupsSetServer(NULL); /* CUPS_SERVER as it is now, not as this thread first saw it */
     *resp = cupsDoRequest(CUPS_HTTP_DEFAULT, req, "/");
     *out = NULL;
     if (!*resp)
