@@ -232,6 +232,10 @@ namespace DLPSTM.Tests
             Directory.CreateDirectory(dir);
             string first = JobTests.LogFile(dir), second = Path.Combine(dir, S.Log[3].TrimStart('\\'));
             string full = new string('x', int.Parse(S.Log[1]));
+            File.WriteAllText(first, "x\n");
+            new LogControl().OutputDebugLog("one");
+            Assert.StartsWith("x\n", File.ReadAllText(first));
+            Assert.EndsWith(":one\n", File.ReadAllText(first));
             File.WriteAllText(first, full);
             new LogControl().OutputDebugLog("two");
             Assert.EndsWith(":two\n", File.ReadAllText(second));
