@@ -14,13 +14,12 @@ namespace DLPSTM.Tests
 
     /// <summary>
     /// Runs a test on a UI thread of its own. Every message box that the program opens is read,
-    /// answered at once (Yes, unless an answer is queued) and so never waits for a person; every
+    /// answered at once (Yes or OK) and so never waits for a person; every
     /// other window the test names gets its scripted action once it is shown.
     /// </summary>
     internal sealed class Ui
     {
         public readonly List<string> Shown = new List<string>();
-        public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         public readonly List<MainPopup> Popups = new List<MainPopup>();
         private readonly Dictionary<Type, Action<Form>> scripts = new Dictionary<Type, Action<Form>>();
         private readonly List<Form> shown = new List<Form>();
@@ -118,7 +117,7 @@ namespace DLPSTM.Tests
                         Shown.Add(Get<string>(f, "msgbox_text"));
                     }
                     bool yesNo = Get<MessageBoxButtons>(f, "msgbox_buttons") == MessageBoxButtons.YesNo;
-                    f.DialogResult = !yesNo ? DialogResult.OK : Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Yes;
+                    f.DialogResult = yesNo ? DialogResult.Yes : DialogResult.OK;
                 }
                 else if (scripts.ContainsKey(f.GetType()))
                 {
@@ -185,11 +184,6 @@ namespace DLPSTM.Tests
                 }
             }
             throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        public static void Set(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         public static object Call(object target, string name, params object[] args)

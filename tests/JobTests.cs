@@ -323,7 +323,7 @@ namespace DLPSTM.Tests
         }
 
         [Fact]
-        public void Job13_ExitFromTheTrayCancelsTheWorkersAndEndsTheProgram()
+        public void Job13_ExitFromTheTrayAsksThenEndsTheProgram()
         {
             Host.User(Host.Entry("DLP1"));
             Ui ui = Ui.Run(u =>
