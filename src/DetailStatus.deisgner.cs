@@ -120,6 +120,9 @@ namespace DLPSTM
             base.MaximizeBox = false;
             base.MinimizeBox = false;
             base.Name = "DetailStatus";
+            // Set before the window exists, as Load sets it: under Mono a change in Load recreates
+            // the window and leaves the first one on screen, where a mouse move throws.
+            base.ShowInTaskbar = false;
             this.Text = "DetailStatus";
             base.FormClosing += new FormClosingEventHandler(this.DetailStatus_FormClosing);
             base.Load += new EventHandler(this.DetailStatus_Load);

@@ -40,6 +40,8 @@ namespace DLPSTM.Tests
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => ui.Tick();
                 timer.Start();
+                // What the program's window would end the program with.
+                Application.ThreadException += (s, e) => ui.failure = ui.failure ?? e.Exception;
                 try
                 {
                     body(ui);

@@ -119,7 +119,7 @@ namespace DLPSTM.Tests
         }
 
         [Fact]
-        public void Job05_AnAlertWhilePrintingPopsUpTheWindowAndThePrintersDetail()
+        public void Job05_AnAlertWhilePrintingPopsUpTheWindowAndThePrintersDetailThenHidesWhenItClears()
         {
             Host.User(Host.Entry("DLP1"));
             Host.Printer(2, 'i', "9");
@@ -130,9 +130,11 @@ namespace DLPSTM.Tests
                 {
                     MainPopup p = u.Popup();
                     Ui.Until(() => Ui.Get<DetailStatus>(p, "DispDetailStatus") != null);
-                    Assert.True(p.Visible && p.WindowState == FormWindowState.Normal);
+                    Ui.Until(() => p.Visible && p.WindowState == FormWindowState.Normal);
                     Assert.True(p.prinfo[0].popupdisply);
                     Assert.Equal(0, Ui.Get<int>(p, "selectindex"));
+                    Host.Printer(2, 'i', "0");
+                    Ui.Until(() => !p.Visible && p.WindowState == FormWindowState.Minimized);
                 });
             }
             finally
@@ -143,22 +145,29 @@ namespace DLPSTM.Tests
         }
 
         [Fact]
-        public void Job06_TheTrayIconShowsTheWindowWhoseRowOpensTheDetailAndCloseHidesIt()
+        public void Job06_TheWindowStartsInTheTrayWhoseIconShowsItWhoseRowOpensTheDetailAndCloseHidesIt()
         {
             Host.User(Host.Entry("DLP1"));
             Ui.Run(u =>
             {
                 MainPopup p = u.Popup();
+                Ui.Until(() => p.WindowState == FormWindowState.Minimized);
                 OpenWindow(p);
-                Assert.True(p.Visible && p.WindowState == FormWindowState.Normal);
+                Ui.Until(() => p.Visible && p.WindowState == FormWindowState.Normal);
                 Button detail = Ui.Get<Button>(p, "detailview_button1");
                 Assert.False(detail.Enabled);
                 Rows(p).Items[0].Selected = true;
                 Assert.True(detail.Enabled);
                 detail.PerformClick();
-                Assert.True(Ui.Get<DetailStatus>(p, "DispDetailStatus").Visible);
+                DetailStatus d = Ui.Get<DetailStatus>(p, "DispDetailStatus");
+                Assert.True(d.Visible);
+                System.Drawing.Rectangle where = d.Bounds;
                 Ui.Click(p, "close_button2");
                 Assert.False(p.Visible);
+                // The pointer where the detail window was finds no window of it left behind.
+                Host.Sh("xdotool mousemove " + (where.X + 40) + " " + (where.Y + 40) + " sleep 0.2 mousemove_relative 5 5");
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                Ui.Until(() => clock.ElapsedMilliseconds > 1000);
             });
         }
 
