@@ -145,7 +145,7 @@ namespace DLPSTM.Tests
         }
 
         [Fact]
-        public void Job06_TheWindowStartsInTheTrayWhoseIconShowsItWhoseRowOpensTheDetailAndCloseHidesIt()
+        public void Job06_TheWindowStartsInTheTrayItsIconShowsItARowOpensTheDetailAndCloseHidesIt()
         {
             Host.User(Host.Entry("DLP1"));
             Ui.Run(u =>
