@@ -152,6 +152,13 @@ namespace DLPSTM.Tests
             }
         }
 
+        /// <summary>Pumps this thread's messages for a while.</summary>
+        public static void Wait(int milliseconds)
+        {
+            var clock = Stopwatch.StartNew();
+            Until(() => clock.ElapsedMilliseconds > milliseconds);
+        }
+
         /// <summary>
         /// Ends the monitoring workers the one way they always notice: the spooler stops. A
         /// scheduler that is not there is named for longer than a worker takes to look again.
@@ -166,8 +173,7 @@ namespace DLPSTM.Tests
             Environment.SetEnvironmentVariable("CUPS_SERVER", "/nonexistent/cups.sock");
             try
             {
-                var clock = Stopwatch.StartNew();
-                Until(() => clock.ElapsedMilliseconds > 3000);
+                Wait(3000);
             }
             finally
             {

@@ -166,8 +166,7 @@ namespace DLPSTM.Tests
                 Assert.False(p.Visible);
                 // The pointer where the detail window was finds no window of it left behind.
                 Host.Sh("xdotool mousemove " + (where.X + 40) + " " + (where.Y + 40) + " sleep 0.2 mousemove_relative 5 5");
-                var clock = System.Diagnostics.Stopwatch.StartNew();
-                Ui.Until(() => clock.ElapsedMilliseconds > 1000);
+                Ui.Wait(1000);
             });
         }
 
