@@ -282,6 +282,10 @@ namespace DLPSTM
 		{
 			this.Visible = true;
 			ShowInTaskbar = true;
+			// Under Mono the change recreates the window, whose list draws no column headers
+			// until it is laid out again.
+			main_listView1.BeginUpdate();
+			main_listView1.EndUpdate();
 			if (WindowState == FormWindowState.Minimized)
 			{
 				WindowState = FormWindowState.Normal;
@@ -754,6 +758,8 @@ namespace DLPSTM
 				{
 					this.Visible = true;
 					ShowInTaskbar = true;
+					main_listView1.BeginUpdate();
+					main_listView1.EndUpdate();
 					if (WindowState == FormWindowState.Minimized)
 					{
 						WindowState = FormWindowState.Normal;
