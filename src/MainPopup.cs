@@ -630,6 +630,11 @@ namespace DLPSTM
 				}
 				else
 				{
+					if (worker.CancellationPending)
+					{
+						e.Cancel = true;
+						return;
+					}
 					System.Threading.Thread.Sleep(100);
 				}
 				sw.Reset();

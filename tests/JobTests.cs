@@ -209,10 +209,12 @@ namespace DLPSTM.Tests
         [Fact]
         public void Job08_SettingsFromTheTrayStopsTheWorkersAndRestartsMonitoring()
         {
-            Host.User(Host.Entry("DLP1"));
+            Host.User(Host.Entry("DLP1", polling: "1"));
             Ui.Run(u =>
             {
                 MainPopup p = u.Popup();
+                // The workers idle: the window is in the tray and nothing prints.
+                Ui.Wait(3000);
                 BackgroundWorker[] before = Ui.Get<BackgroundWorker[]>(p, "statusworkers");
                 string[] listed = null;
                 u.On<SettingStatus>(s =>
