@@ -99,6 +99,24 @@ namespace DLPSTM.Tests
             return p;
         }
 
+        /// <summary>
+        /// The main window run as Program.Main runs it (Application.Run shows it and activates it),
+        /// with the action taken once its message loop runs.
+        /// </summary>
+        public MainPopup RunApp(Action<MainPopup> action)
+        {
+            MainPopup p = Owner();
+            var later = new System.Windows.Forms.Timer { Interval = 300 };
+            later.Tick += (s, e) =>
+            {
+                later.Stop();
+                action(p);
+            };
+            later.Start();
+            Application.Run(p);
+            return p;
+        }
+
         private void Tick()
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToList())

@@ -45,6 +45,25 @@ namespace DLPSTM.Tests
             return Ui.Get<ListView>(f, name);
         }
 
+        /// <summary>Whether X shows the window: Mono answers Visible and WindowState from its own state.</summary>
+        internal static bool OnScreen(Form f)
+        {
+            return Host.Sh("xwininfo -id " + f.Handle).Contains("IsViewable");
+        }
+
+        /// <summary>Whether the screen shows the list's column headers: their strip is not the list's white.</summary>
+        internal static bool HeaderShown(ListView list)
+        {
+            using (var shot = new System.Drawing.Bitmap(1, 1))
+            {
+                using (var g = System.Drawing.Graphics.FromImage(shot))
+                {
+                    g.CopyFromScreen(list.PointToScreen(new System.Drawing.Point(list.ClientSize.Width - 10, 5)), System.Drawing.Point.Empty, shot.Size);
+                }
+                return shot.GetPixel(0, 0).ToArgb() != System.Drawing.Color.White.ToArgb();
+            }
+        }
+
         internal static void OpenWindow(MainPopup p)
         {
             // What a double-click on the tray icon raises.
@@ -130,11 +149,11 @@ namespace DLPSTM.Tests
                 {
                     MainPopup p = u.Popup();
                     Ui.Until(() => Ui.Get<DetailStatus>(p, "DispDetailStatus") != null);
-                    Ui.Until(() => p.Visible && p.WindowState == FormWindowState.Normal);
+                    Ui.Until(() => OnScreen(p) && OnScreen(Ui.Get<DetailStatus>(p, "DispDetailStatus")));
                     Assert.True(p.prinfo[0].popupdisply);
                     Assert.Equal(0, Ui.Get<int>(p, "selectindex"));
                     Host.Printer(2, 'i', "0");
-                    Ui.Until(() => !p.Visible && p.WindowState == FormWindowState.Minimized);
+                    Ui.Until(() => !OnScreen(p));
                 });
             }
             finally
@@ -148,26 +167,35 @@ namespace DLPSTM.Tests
         public void Job06_TheWindowStartsInTheTrayItsIconShowsItARowOpensTheDetailAndCloseHidesIt()
         {
             Host.User(Host.Entry("DLP1"));
-            Ui.Run(u =>
+            Ui.Run(u => u.RunApp(p =>
             {
-                MainPopup p = u.Popup();
-                Ui.Until(() => p.WindowState == FormWindowState.Minimized);
-                OpenWindow(p);
-                Ui.Until(() => p.Visible && p.WindowState == FormWindowState.Normal);
-                Button detail = Ui.Get<Button>(p, "detailview_button1");
-                Assert.False(detail.Enabled);
-                Rows(p).Items[0].Selected = true;
-                Assert.True(detail.Enabled);
-                detail.PerformClick();
-                DetailStatus d = Ui.Get<DetailStatus>(p, "DispDetailStatus");
-                Assert.True(d.Visible);
-                System.Drawing.Rectangle where = d.Bounds;
-                Ui.Click(p, "close_button2");
-                Assert.False(p.Visible);
-                // The pointer where the detail window was finds no window of it left behind.
-                Host.Sh("xdotool mousemove " + (where.X + 40) + " " + (where.Y + 40) + " sleep 0.2 mousemove_relative 5 5");
-                Ui.Wait(1000);
-            });
+                try
+                {
+                    Ui.Wait(1000);
+                    Assert.False(OnScreen(p));
+                    OpenWindow(p);
+                    Ui.Until(() => OnScreen(p) && HeaderShown(Rows(p)));
+                    Button detail = Ui.Get<Button>(p, "detailview_button1");
+                    Assert.False(detail.Enabled);
+                    Rows(p).Items[0].Selected = true;
+                    Assert.True(detail.Enabled);
+                    detail.PerformClick();
+                    DetailStatus d = Ui.Get<DetailStatus>(p, "DispDetailStatus");
+                    Ui.Until(() => OnScreen(d));
+                    System.Drawing.Rectangle where = d.Bounds;
+                    Ui.Click(p, "close_button2");
+                    Ui.Until(() => !OnScreen(p));
+                    // The pointer where the detail window was finds no window of it left behind.
+                    Host.Sh("xdotool mousemove " + (where.X + 40) + " " + (where.Y + 40) + " sleep 0.2 mousemove_relative 5 5");
+                    Ui.Wait(1000);
+                    OpenWindow(p);
+                    Ui.Until(() => OnScreen(p) && HeaderShown(Rows(p)));
+                }
+                finally
+                {
+                    p.Close();
+                }
+            }));
         }
 
         [Fact]
@@ -338,16 +366,7 @@ namespace DLPSTM.Tests
             Host.User(Host.Entry("DLP1"));
             Ui ui = Ui.Run(u =>
             {
-                var p = new MainPopup();
-                u.Popups.Add(p);
-                var later = new System.Windows.Forms.Timer { Interval = 300 };
-                later.Tick += (s, e) =>
-                {
-                    later.Stop();
-                    Ui.Get<ToolStripMenuItem>(p, "exit_ToolStripMenuItem").PerformClick();
-                };
-                later.Start();
-                Application.Run(p);
+                MainPopup p = u.RunApp(q => Ui.Get<ToolStripMenuItem>(q, "exit_ToolStripMenuItem").PerformClick());
                 Assert.True(p.IsDisposed);
             });
             Assert.Equal(new[] { S.InfoMessage[10] }, ui.Shown);
