@@ -15,9 +15,13 @@ fi
 lpstat -p DLP1 >/dev/null 2>&1 ||
     lpadmin -p DLP1 -E -v socket://127.0.0.1:9101 -P "$here/dotmatrix.ppd" 2>/dev/null
 
-# the agent answers the stand-in's own OIDs; another snmpd (Debian's, as installed) gives way
+# the agent answers the stand-in's own OIDs; Debian's snmpd, as installed, gives way (through the
+# pid file that it writes)
 if ! snmpget -v1 -c public -r 0 -t 1 127.0.0.1 1.3.6.1.4.1.32473.1.2.0 >/dev/null 2>&1; then
-    pkill -x snmpd && sleep 1 || true
+    if [ -f /run/snmpd.pid ]; then
+        kill "$(cat /run/snmpd.pid)" 2>/dev/null || true
+        sleep 1
+    fi
     snmpd -C -c "$here/snmpd.conf" -Lf /tmp/dlpstm-snmpd.log -p /tmp/dlpstm-snmpd.pid
     for i in $(seq 50); do
         snmpget -v1 -c public -r 0 -t 1 127.0.0.1 1.3.6.1.4.1.32473.1.2.0 >/dev/null 2>&1 && break; sleep 0.2
