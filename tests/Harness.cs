@@ -87,8 +87,16 @@ namespace DLPSTM.Tests
         public MainPopup Owner()
         {
             var p = new MainPopup();
-            Popups.Add(p);
+            Track(p);
             return p;
+        }
+
+        private void Track(MainPopup p)
+        {
+            Popups.Add(p);
+            // Windows closes a window's owned windows with it. Mono leaves them open with no owner,
+            // where the detail window's timer throws; the program has ended by then, a test has not.
+            p.FormClosed += (s, e) => Array.ForEach(p.OwnedForms, o => o.Dispose());
         }
 
         /// <summary>The main window as the program starts it: shown, so that Load runs.</summary>
@@ -123,7 +131,7 @@ namespace DLPSTM.Tests
             {
                 if (f is MainPopup && !Popups.Contains(f))
                 {
-                    Popups.Add((MainPopup)f);
+                    Track((MainPopup)f);
                 }
                 if (!f.Visible || shown.Contains(f))
                 {
