@@ -85,9 +85,9 @@ namespace DLPSTM
             {
                 MsgCtl.WarningMessage(ErrMessage[15], TitleUI[0]);
                 LogCtl.OutputDebugLog("スプーラ停止");
-                // Application.Exit does not return from this handler, so the loading below still
-                // runs.
+                // Application.Exit returns, so Load stops here.
                 System.Windows.Forms.Application.Exit();
+                return;
             }
 
 

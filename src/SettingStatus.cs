@@ -110,9 +110,10 @@ namespace DLPSTM
 			{
 				MsgCtl.WarningMessage( ErrMessage[15], TitleUI[0] );
 				LogCtl.OutputDebugLog( "スプーラ停止" );
-				// Application.Exit does not return here, so the rest of Load still runs after the
-				// warning.
+				// Application.Exit returns, so Load stops here; the rest would find no drivers and
+				// delete every registered entry.
 				Application.Exit();
+				return;
 			}
 
 			//ポーリング時間 設定値

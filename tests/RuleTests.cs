@@ -73,6 +73,20 @@ namespace DLPSTM.Tests
                 }
             });
             Assert.Equal(new[] { S.ErrMessage[15] }, ui.Shown);
+
+            // The settings dialog warns and stops loading, and the registered printer stays.
+            Environment.SetEnvironmentVariable("CUPS_SERVER", "/nonexistent/cups.sock");
+            try
+            {
+                // Application.Exit disposes the dialog in its Load; Mono's ShowDialog then throws on it.
+                ui = Ui.Run(u => Assert.IsType<ObjectDisposedException>(Record.Exception(() => new SettingStatus().ShowDialog(u.Owner()))));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CUPS_SERVER", null);
+            }
+            Assert.Equal(new[] { S.ErrMessage[15] }, ui.Shown);
+            Assert.Equal(new[] { "DLP1/public/10" }, Host.Registered());
         }
 
         [Fact]
