@@ -642,15 +642,21 @@ namespace DLPSTM
 		}
 		private void PrStatus_End(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// Completion of any worker detaches the handlers of all workers.
+			// Completion of a worker detaches its own handlers; the others go on. A stopped spooler
+			// ends every worker, and then all are detached, so that its warning shows once.
+			bool blspooler = Ctrlwd.CheckSpooler();
 			for (int i = 0; i < statusworkers.Length; i++)
 			{
+				if (blspooler && statusworkers[i] != sender)
+				{
+					continue;
+				}
 				statusworkers[i].DoWork -= new System.ComponentModel.DoWorkEventHandler(PrStatus_DoWork);
 				statusworkers[i].RunWorkerCompleted -= new System.ComponentModel.RunWorkerCompletedEventHandler(PrStatus_End);
 				statusworkers[i].ProgressChanged -= new System.ComponentModel.ProgressChangedEventHandler(PrStatus_State);
 			}
 
-			if (!Ctrlwd.CheckSpooler()) 
+			if (!blspooler) 
 			{
 				MsgCtl.WarningMessage(ErrMessage[15], DipTitleUI[0]);
 				LogCtl.OutputDebugLog("スプーラ停止");

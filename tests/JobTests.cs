@@ -119,20 +119,25 @@ namespace DLPSTM.Tests
         [Fact]
         public void Job04_MonitoringShowsThePrintersStatusInItsRowAndLogsTheChange()
         {
-            string dir = Host.User(Host.Entry("DLP1"));
-            Host.Printer(2, 'i', "8");
+            // The second printer's worker ends on its own: its polling value, edited by hand, does
+            // not parse. The first printer's row goes on following its printer.
+            string dir = Host.User(Host.Entry("DLP1"), Host.Entry("DLP2", "socket://127.0.0.1:9102", polling: "x"));
+            Host.Sh("lpadmin -p DLP2 -E -v socket://127.0.0.1:9102 -P /etc/cups/ppd/DLP1.ppd");
             try
             {
                 Ui.Run(u =>
                 {
                     MainPopup p = u.Popup();
                     OpenWindow(p);
+                    Ui.Until(() => !Ui.Get<BackgroundWorker[]>(p, "statusworkers")[1].IsBusy);
+                    Host.Printer(2, 'i', "8");
                     Ui.Until(() => Rows(p).Items[0].SubItems[2].Text == S.PopupStatusInfo[2]);
                 });
             }
             finally
             {
                 Host.PrinterReset();
+                Host.Sh("lpadmin -x DLP2");
             }
             Assert.Contains(": DLP1 : " + Host.Message(1), File.ReadAllText(LogFile(dir)));
         }
