@@ -192,6 +192,7 @@ namespace DLPSTM
 					if (nowritableFlag) { 
 						MsgCtl.WarningMessage(ErrMessage[16], this.Text);
 						Close();
+						return;
 					}
 					// Reloaded so that entries deleted or updated above are reflected.
 					prinfo = xrdc.getRegistData();
@@ -214,6 +215,7 @@ namespace DLPSTM
 							MsgCtl.WarningMessage(ErrMessage[12], this.Text);
 							LogCtl.OutputDebugLog("Error : 監視するプリンター登録なし");
 							Close();
+							return;
 						}
 						DispSettingStatus = null;
 					}
@@ -221,6 +223,7 @@ namespace DLPSTM
 					{
 						MsgCtl.InformationMessage_OK(InfoMessage[12], this.Text);
 						Close();
+						return;
 					}
 				}
 			}

@@ -78,9 +78,7 @@ namespace DLPSTM.Tests
             Ui ui = Ui.Run(u =>
             {
                 u.On<SettingStatus>(s => s.Close());
-                // The window closes itself in Load; Mono's Application.Run then throws on it.
-                Exception end = Record.Exception(RunMain);
-                Assert.True(end == null || end is ObjectDisposedException, end?.ToString());
+                RunMain();
             });
             Assert.Contains("---NoData---", File.ReadAllText(Path.Combine(dir, S.AppDataFile[1])));
             Assert.Contains("起動", File.ReadAllText(LogFile(dir)));
@@ -114,6 +112,14 @@ namespace DLPSTM.Tests
             Assert.Equal(new[] { S.ErrMessage[14].Replace("%NAME%", "GONE") }, ui.Shown);
             Assert.Equal(new[] { "DLP1/public/10" }, Host.Registered());
             Assert.Contains("<PortName>" + Host.Port + "</PortName>", File.ReadAllText(Host.RegistFile));
+
+            // A changed port that cannot be written back closes the window before monitoring starts.
+            Host.User(Host.Entry("DLP1", "socket://127.0.0.1:9999"));
+            using (new FileStream(Host.RegistFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                ui = Ui.Run(u => Assert.Null(Ui.Get<BackgroundWorker[]>(u.Popup(), "statusworkers")));
+            }
+            Assert.Equal(new[] { S.ErrMessage[16] }, ui.Shown);
         }
 
         [Fact]
