@@ -546,7 +546,7 @@ namespace DLPSTM
 						{
 							ststatus = 31;   //例外
 							blprinting = false;
-							if (prinfo[i].statusinfo.beforeststatus != prinfo[i].statusinfo.ststatus) {
+							if (prinfo[i].statusinfo.beforeststatus != ststatus.ToString()) {
 								LogCtl.OutputDebugLog("    [" + i.ToString() + "] : " + prinfo[i].drvinfo.DriverName + " : 対象外装置");
 							}
 						}
