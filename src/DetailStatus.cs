@@ -116,11 +116,11 @@ namespace DLPSTM
                         if (printSystemJobInfo2.IsPrinting)
                         {
                             // This blocks the UI thread, polling every 500 ms until the job is
-                            // completed, deleted or printed. If none of these states is reached,
-                            // the loop never ends.
+                            // completed, deleted or printed, for at most 20 polls (10 s).
                             printSystemJobInfo2.Cancel();
                             bool blswitch = false;
-                            while (!blswitch)
+                            int waitcount = 0;
+                            while (!blswitch && waitcount++ < 20)
                             {
                                 Thread.Sleep(500);
                                 printQueue.Refresh();
@@ -171,9 +171,11 @@ namespace DLPSTM
 
                 // The image path is StartupPath joined directly to the configured file name, with
                 // no separator added, so the configured name must start with one. The previous
-                // bitmap is replaced but not disposed here.
+                // bitmap is disposed once replaced.
                 Bitmap image = new Bitmap(this.exe_path + psmi[num].imagefile);
+                Image before = this.detailstatus_pictureBox1.Image;
                 this.detailstatus_pictureBox1.Image = image;
+                before?.Dispose();
                 // For codes 33 and 34 the description is expanded with the list of parts whose
                 // life matches the status.
                 if (num == 33 || num == 34)
