@@ -53,7 +53,9 @@ namespace DLPSTM
             try
             {
                 // This is a probe: if the first log file cannot be opened for writing, logging is
-                // switched off for the rest of this instance's life.
+                // switched off for the rest of this instance's life. It takes the lock, so a line
+                // being appended by another thread does not fail it.
+                LogControl.locker.AcquireWriterLock(int.MaxValue);
                 using (File.OpenWrite(this.exe_path + this.Log[2]))
                 {
                 }
@@ -62,9 +64,14 @@ namespace DLPSTM
             {
                 this.bllog = false;
             }
+            finally
+            {
+                LogControl.locker.ReleaseWriterLock();
+            }
             if (this.bllog)
             {
                 int num = 0;
+                FileInfo[] array;
                 try
                 {
                     // The lock is static, so all LogControl instances in the process share it;
@@ -78,54 +85,56 @@ namespace DLPSTM
                     {
                         File.AppendAllText(this.exe_path + this.Log[3], "");
                     }
+                    array = new FileInfo[]
+                    {
+                        new FileInfo(this.exe_path + this.Log[2]),
+                        new FileInfo(this.exe_path + this.Log[3])
+                    };
+                    long length = array[0].Length;
+                    long length2 = array[1].Length;
+                    DateTime lastWriteTime = array[0].LastWriteTime;
+                    DateTime lastWriteTime2 = array[1].LastWriteTime;
+                    // The file is chosen as follows. The first file is used while it is below
+                    // the limit, then the second. When both are full, the older file, by last
+                    // write time, is deleted and rewritten. For example, with a limit of 1000,
+                    // sizes 1200 and 1500, and the first file older, the first file is deleted and
+                    // the line goes into a new file. The lock is held until then, so a file is
+                    // never deleted while another thread appends to it.
+                    long num2 = long.Parse(this.Log[1]);
+                    if (length == 0L)
+                    {
+                        num = 0;
+                    }
+                    else if (length < num2)
+                    {
+                        num = 0;
+                    }
+                    else if (length2 < num2)
+                    {
+                        num = 1;
+                    }
+                    else
+                    {
+                        if (lastWriteTime <= lastWriteTime2)
+                        {
+                            num = 0;
+                        }
+                        else
+                        {
+                            num = 1;
+                        }
+                        // A read-only file would make Delete throw, so the attribute is cleared
+                        // first.
+                        if ((array[num].Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                        {
+                            array[num].Attributes = FileAttributes.Normal;
+                        }
+                        array[num].Delete();
+                    }
                 }
                 finally
                 {
                     LogControl.locker.ReleaseWriterLock();
-                }
-                FileInfo[] array = new FileInfo[]
-                {
-                    new FileInfo(this.exe_path + this.Log[2]),
-                    new FileInfo(this.exe_path + this.Log[3])
-                };
-                long length = array[0].Length;
-                long length2 = array[1].Length;
-                DateTime lastWriteTime = array[0].LastWriteTime;
-                DateTime lastWriteTime2 = array[1].LastWriteTime;
-                // The file is chosen as follows. The first file is used while it is below the
-                // limit, then the second. When both are full, the older file, by last write time,
-                // is deleted and rewritten. For example, with a limit of 1000, sizes 1200 and
-                // 1500, and the first file older, the first file is deleted and the line goes into
-                // a new file.
-                long num2 = long.Parse(this.Log[1]);
-                if (length == 0L)
-                {
-                    num = 0;
-                }
-                else if (length < num2)
-                {
-                    num = 0;
-                }
-                else if (length2 < num2)
-                {
-                    num = 1;
-                }
-                else
-                {
-                    if (lastWriteTime <= lastWriteTime2)
-                    {
-                        num = 0;
-                    }
-                    else
-                    {
-                        num = 1;
-                    }
-                    // A read-only file would make Delete throw, so the attribute is cleared first.
-                    if ((array[num].Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
-                    {
-                        array[num].Attributes = FileAttributes.Normal;
-                    }
-                    array[num].Delete();
                 }
                 try
                 {
