@@ -195,6 +195,7 @@ namespace DLPSTM
                     // instance test, so a duplicate start never shows it.
                     MessageBox.Show(ErrorMessage[1] + "\n" + installFilepath, Title[0], MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     logCtl.OutputDebugLog("ファイル不足");
+                    mutex.ReleaseMutex();
                     return;
                 }
                 
@@ -203,6 +204,7 @@ namespace DLPSTM
                 {
                     MessageBox.Show(ErrorMessage[7], Title[0], MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     logCtl.OutputDebugLog("ファイルパスNG");
+                    mutex.ReleaseMutex();
                     return;
                 }
 
@@ -210,12 +212,16 @@ namespace DLPSTM
                 {
                     MessageBox.Show(ErrorMessage[15], Title[0], MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     logCtl.OutputDebugLog("スプーラ停止");
+                    mutex.ReleaseMutex();
                     return;
                 }
 
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new MainPopup());
+                // Released on every way out, so that another start holding it open does not find
+                // it abandoned.
+                mutex.ReleaseMutex();
             }
         }
     }
